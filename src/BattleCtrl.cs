@@ -231,7 +231,7 @@ public partial class BattleCtrl : MonoBehaviour
     List<Character> DecideTarget(Character attacker, List<Character> opponents, ActiveSkill skill)
     {
         if (opponents == null || opponents.Count <= 0) { return null; }
-        if (skill == null || skill.Range == Target.Range.None)
+        if (skill == null || skill.Range == Target.Range.Single)
         { // singleTarget
             if (attacker.IsPlayer)
             {
@@ -357,7 +357,7 @@ public partial class BattleCtrl : MonoBehaviour
         }
         else if (skill != null && skill.isHeal)
         {
-            if (skill.Range == Target.Range.None)
+            if (skill.Range == Target.Range.Single)
             {
                 Player weakest = null;
                 foreach (var p in GameManager.instance.playerManager.Party())

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Confirm : MonoBehaviour {
+	public Button OK;
+	public Text message;
+
+	public void Close () {
+		Destroy(this.gameObject);
+	}
+}

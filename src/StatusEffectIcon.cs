@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StatusEffectIcon : MonoBehaviour {
+	public Image image;
+
+	public void Initialize (Sprite sprite) {
+		image.sprite = sprite;
+	}
+}
