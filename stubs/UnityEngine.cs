@@ -162,8 +162,9 @@ namespace UnityEngine {
 		static System.Random generator = new System.Random();
 		public static void InitState(int seed) { generator = new System.Random(seed); }
 		public static int Range(int min, int max) { return max > min ? generator.Next(min, max) : min; }
-		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
-		public static float value { get { return (float)generator.NextDouble(); } }
+		public static float Range(float min, float max) { return min + value * (max - min); }
+		// 0 to 1, both included.
+		public static float value { get { return generator.Next(16777217) / 16777216f; } }
 	}
 
 	public class HideInInspector : Attribute {}
