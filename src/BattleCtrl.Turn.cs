@@ -28,7 +28,6 @@ public partial class BattleCtrl
                 StartCoroutine(StartWait());
                 break;
             case BattleStates.TURNINIT:
-                currentState = BattleStates.WAIT;
                 // The party acts first, then the enemies.
                 turnOrder = new Queue<Character>(playerManager.Party().Cast<Character>().Concat(enemies).Where(c => c.IsAlive()));
                 currentState = BattleStates.TURN;
