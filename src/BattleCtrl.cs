@@ -277,15 +277,15 @@ public partial class BattleCtrl : MonoBehaviour
         }
 
         var total = weight.Sum();
-        // The int overload of Random.Range excludes total, so rand runs 0 to total-1; a draw of 0
-        // picks the first slot at once since 0 <= 0.
+        // The int overload of Random.Range excludes total, so rand runs 0 to total-1 and each slot
+        // takes as many draws as its weight: with 50, 40, 30, draws 0 to 49 pick the first slot.
         var rand = Random.Range(0, total);
 
         i = 0;
         foreach (var w in weight)
         {
             rand -= w;
-            if (rand <= 0)
+            if (rand < 0)
             {
                 // Index i counts the same ordered, alive-only sequence the weights were built
                 // from, so both must use the same ordering and filter.

@@ -64,9 +64,9 @@ public class RuleTests : Play {
 			p.HP = p.CurrentHP = 1000000;
 			p.Evade = p.Guard = 0;
 		}
-		int[] Aim () {
+		int[] Aim (int shots = 300) {
 			int[] hits = new int[3];
-			for (int n = 0; n < 300; n++) {
+			for (int n = 0; n < shots; n++) {
 				int[] hp = Party.Select(p => p.CurrentHP).ToArray();
 				boss.ActionNum = 9;
 				battle.ActivateSkill(boss);
@@ -78,6 +78,15 @@ public class RuleTests : Play {
 		}
 		int[] plain = Aim();
 		Assert.True(plain[0] > plain[2] + 30);
+		// The draw runs 0 to 119 over the weights 50, 40, 30: 50 is the second slot's first, 90 the third's.
+		foreach ((int draw, int slot) in new[] { (50, 1), (90, 2) }) {
+			int seed = 0;
+			do {
+				Random.InitState(++seed);
+			} while (Random.Range(0, 120) != draw);
+			Random.InitState(seed);
+			Assert.Equal(1, Aim(1)[slot]);
+		}
 
 		Party[0].CurrentHP = 0;
 		Party[2].statusEffects.Add(GameManager.instance.activeSkillDatabase.GenerateById(3).statusEffect);
