@@ -34,14 +34,14 @@ public class ExploreCtrl : MonoBehaviour {
 		// Halts the walk so the box rises in front of a stationary party.
 		SetMoveSpeed(0);
 
-		treasureBox = Instantiate(prefab) as GameObject;
+		treasureBox = Instantiate(prefab);
 		float playerY = autoMove.gameObject.transform.localPosition.y;
 		Vector3 newPos = autoMove.gameObject.transform.forward;
 		newPos *= 10f;
 		newPos += autoMove.gameObject.transform.position;
 		// Spawns the box TreasureMoveY (5) units below its resting height, so the three-second
 		// tween lifts it exactly 5 units to playerY - 1.7.
-		newPos += new Vector3(-0.8f, playerY + TreasureEndY - TreasureMoveY, 3f);
+		newPos += new Vector3(-0.8f, playerY + TreasureEndY - TreasureMoveY, DISTANCE_TREASUREBOX);
 		treasureBox.transform.localPosition = newPos;
 
 		treasureBox.transform
@@ -51,7 +51,7 @@ public class ExploreCtrl : MonoBehaviour {
 
 	public void DeleteTreasureBox() {
 		treasureBox.transform
-			.DOLocalMoveY(TreasureEndY - 5, 1.5f)
+			.DOLocalMoveY(TreasureEndY - TreasureMoveY, 1.5f)
 			.OnComplete(() => Destroy(treasureBox));
 		SetMoveSpeed(MOVE_SPEED);
 	}
