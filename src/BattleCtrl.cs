@@ -624,15 +624,15 @@ public partial class BattleCtrl : MonoBehaviour
 
         // The Cast throws if any entry in enemies is not an Enemy.
         var totalExp = enemies.Cast<Enemy>().Sum(e => e.EXP);
-        var totalMoneyExpStr = (int)(totalExp * GameManager.instance.playerManager.PartyEXPModifier);
+        var modifiedExp = (int)(totalExp * GameManager.instance.playerManager.PartyEXPModifier);
         // The display string shows the modified total with the bonus over the base in brackets.
-        var totalExpStr = totalMoneyExpStr + " (+" + (totalMoneyExpStr - totalExp) + ")";
-        playerManager.AddEXP(totalMoneyExpStr);
+        var totalExpStr = modifiedExp + " (+" + (modifiedExp - totalExp) + ")";
+        playerManager.AddEXP(modifiedExp);
 
         var totalMoney = enemies.Cast<Enemy>().Sum(e => e.Money);
-        var totalMoneyMoneyStr = (int)(totalMoney * GameManager.instance.playerManager.PartyMoneyModifier);
-        var totalMoneyStr = totalMoneyMoneyStr + " (+" + (totalMoneyMoneyStr - totalMoney) + ")";
-        GameManager.instance.Money += totalMoneyMoneyStr;
+        var modifiedMoney = (int)(totalMoney * GameManager.instance.playerManager.PartyMoneyModifier);
+        var totalMoneyStr = modifiedMoney + " (+" + (modifiedMoney - totalMoney) + ")";
+        GameManager.instance.Money += modifiedMoney;
 
         PrintLog("獲得経験値:" + totalExpStr + " 金:" + totalMoneyStr);
 
